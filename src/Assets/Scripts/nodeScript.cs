@@ -225,7 +225,7 @@ public class nodeScript : MonoBehaviour {
     void ExtractGoldFromGrid()
     {
         // Only extract gold from grid when we have fuel
-        if (m_fuel > 0 && m_grid.GetComponent<gridScript>().GetGridGold(this.transform.position) > 0)
+        if (m_fuel > 0 && m_grid.GetComponent<gridScript>().GetGridGold(m_gridPosition) > 0)
         {            
             const int goldAmount = 10;
 
