@@ -117,7 +117,11 @@ public class GameTests
         Assert.Equal(0.75f, FuelMeter(first));
         Assert.Equal(0.75f, FuelMeter(second));
 
-        Seconds(3.5f);
+        // 1 less every 5 s
+        Seconds(2.5f);
+        Assert.Equal(0.75f, FuelMeter(first));
+
+        Seconds(1);
         Assert.Equal(0.7f, FuelMeter(first));
         Assert.Equal(0.7f, FuelMeter(second));
     }
