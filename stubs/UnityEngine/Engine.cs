@@ -59,7 +59,7 @@ namespace UnityEngine
         // For the host: the object and its children leave the scene and become the prefab at this path
         public static void Register(string path, GameObject prefab)
         {
-            GameObject.m_scene.RemoveAll(go => prefab.Tree().Contains(go));
+            prefab.LeaveScene();
 
             m_prefabs[path] = prefab;
         }
@@ -103,7 +103,7 @@ namespace UnityEngine
             ForEachBehaviour(GameObject.m_scene.Count, b => b.Send("Update"));
 
             foreach (GameObject go in GameObject.m_destroyed)
-                GameObject.m_scene.RemoveAll(o => go.Tree().Contains(o));
+                go.LeaveScene();
 
             GameObject.m_destroyed.Clear();
         }

@@ -7,7 +7,7 @@ namespace UnityEngine
     public struct Vector3
     {
         // Positions and colours that differ by less than this are equal, so a Lerp reaches its end
-        internal const float c_TOLERANCE = 0.00001f;
+        const float c_TOLERANCE = 0.00001f;
 
         public float x;
         public float y;
@@ -88,7 +88,7 @@ namespace UnityEngine
 
         public static bool operator ==(Color x, Color y)
         {
-            return Vector3.Distance(new Vector3(x.r, x.g, x.b), new Vector3(y.r, y.g, y.b)) < Vector3.c_TOLERANCE;
+            return new Vector3(x.r, x.g, x.b) == new Vector3(y.r, y.g, y.b);
         }
 
         public static bool operator !=(Color x, Color y) { return !(x == y); }

@@ -90,6 +90,13 @@ namespace UnityEngine
             return transform.m_children.SelectMany(child => child.gameObject.Tree()).Prepend(this);
         }
 
+        internal void LeaveScene()
+        {
+            HashSet<GameObject> tree = new HashSet<GameObject>(Tree());
+
+            m_scene.RemoveAll(tree.Contains);
+        }
+
         // New components with the public and [SerializeField] fields of these
         internal GameObject Copy()
         {
