@@ -46,15 +46,18 @@ public class GameTests
 
     static void Seconds(float seconds) { Frames((int)(seconds / c_DELTA_TIME)); }
 
-    // W, then W again: a node on the first free spot
-    static void BuildNode()
+    // Pressed and let go, count times
+    static void Press(int count, KeyCode key)
     {
-        for (int i = 0; i < 2; i++)
+        for (int i = 0; i < count; i++)
         {
-            Frames(1, KeyCode.W);
+            Frames(1, key);
             Frames(1);
         }
     }
+
+    // W, then W again: a node on the first free spot
+    static void BuildNode() { Press(2, KeyCode.W); }
 
     static gridScript Grid() { return GameObject.Find("Grid").GetComponent<gridScript>(); }
 
@@ -99,7 +102,10 @@ public class GameTests
     {
         NewGame();
         Frames(1, KeyCode.E);
+        Assert.Equal("45 gold\n40 Reserve Fuel", Hud("Stats").text);
 
+        // Held, E buys once a press
+        Frames(5, KeyCode.E);
         Assert.Equal("45 gold\n40 Reserve Fuel", Hud("Stats").text);
     }
 
@@ -153,12 +159,17 @@ public class GameTests
     [Fact]
     public void ANodeMinesItsOwnCellAndTheGoldReachesThePlayer()
     {
-        Vector3 cell = new Vector3(9, 10);
+        Vector3 cell = new Vector3(9, 10), fiveLeft = new Vector3(10, 11);
         NewGame();
         BuildNode();
+        BuildNode();
 
-        // Moved left and down, it still mines its own cell, and nothing once that is empty
+        // Moved left and down over an emptied cell, it still mines its own cell
         Node(cell).transform.position = cell + new Vector3(-0.1f, -0.1f);
+        Grid().TakeGoldFromGridPoint(cell + new Vector3(-1, -1), Grid().GetGridGold(cell + new Vector3(-1, -1)));
+
+        // A cell with under 10 left gives only what it holds, which is under the 10 a node sends
+        Grid().TakeGoldFromGridPoint(fiveLeft, 5);
         bool lineDrawn = false;
 
         for (int i = 0; i < 12 / c_DELTA_TIME; i++)
@@ -169,7 +180,8 @@ public class GameTests
 
         Assert.True(lineDrawn);
         Assert.Equal(0, Grid().GetGridGold(cell));
-        Assert.StartsWith("50 gold", Hud("Stats").text);
+        Assert.Equal(0, Grid().GetGridGold(fiveLeft));
+        Assert.StartsWith("40 gold", Hud("Stats").text);
     }
 
     [Fact]
@@ -197,7 +209,7 @@ public class GameTests
         Assert.True(Grid().GetShardAtPosition(shardCell).GetComponent<SpriteRenderer>().color == new Color(0.4f, 0.84f, 0.95f));
 
         // Play is normal again, and a node's reserve now holds 40
-        Frames(3, KeyCode.E);
+        Press(3, KeyCode.E);
         Seconds(2);
         Assert.Equal(40, Node(new Vector3(9, 10)).GetReserveFuel());
     }
@@ -249,7 +261,7 @@ public class GameTests
     public void BuyingAndBuildingNeedEnoughGold()
     {
         NewGame();
-        Frames(11, KeyCode.E);
+        Press(11, KeyCode.E);
         Assert.Equal("0 gold\n130 Reserve Fuel", Hud("Stats").text);
 
         Frames(1, KeyCode.W);
@@ -285,7 +297,7 @@ public class GameTests
 
         // With fuel to spare, each cap is reached and never passed
         BuildNode();
-        Frames(8, KeyCode.E);
+        Press(8, KeyCode.E);
         Vector3 cell = new Vector3(9, 10);
         int baseReserve = 0, nodeReserve = 0;
         float meter = 0;

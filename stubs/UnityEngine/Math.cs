@@ -103,6 +103,8 @@ namespace UnityEngine
         public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
 
         public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
+
+        public static int Min(int a, int b) { return a < b ? a : b; }
     }
 
     public static class Random

@@ -227,7 +227,7 @@ public class nodeScript : MonoBehaviour {
         // Only extract gold from grid when we have fuel
         if (m_fuel > 0 && m_grid.GetComponent<gridScript>().GetGridGold(m_gridPosition) > 0)
         {            
-            const int goldAmount = 10;
+            int goldAmount = Mathf.Min(10, m_grid.GetComponent<gridScript>().GetGridGold(m_gridPosition));
 
             m_grid.GetComponent<gridScript>().TakeGoldFromGridPoint(m_gridPosition, goldAmount);
 
@@ -254,7 +254,7 @@ public class nodeScript : MonoBehaviour {
 
             m_sendVisualisationPos = transform.position;
 
-            m_visualiseSend = true;
+            m_visualiseSend = m_sendTarget != null;
         }
     }
 

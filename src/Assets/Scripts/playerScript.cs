@@ -146,7 +146,7 @@ public class playerScript : MonoBehaviour {
         }
 
         // Buy fuel for base -> Reserve Fuel
-        if (m_nodes.Count > 0 && Input.GetKey(KeyCode.E) && m_gold - c_FUEL_COST >= 0)
+        if (m_nodes.Count > 0 && Input.GetKeyDown(KeyCode.E) && m_gold - c_FUEL_COST >= 0)
         {
             m_reserveFuel += c_FUEL_AMOUNT_PER_PURCHASE;
 
