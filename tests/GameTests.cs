@@ -159,14 +159,14 @@ public class GameTests
     [Fact]
     public void ANodeMinesItsOwnCellAndTheGoldReachesThePlayer()
     {
-        Vector3 cell = new Vector3(9, 10), fiveLeft = new Vector3(10, 11);
+        Vector3 cell = new Vector3(9, 10), under = new Vector3(8, 9), fiveLeft = new Vector3(10, 11);
         NewGame();
         BuildNode();
         BuildNode();
 
         // Moved left and down over an emptied cell, it still mines its own cell
         Node(cell).transform.position = cell + new Vector3(-0.1f, -0.1f);
-        Grid().TakeGoldFromGridPoint(cell + new Vector3(-1, -1), Grid().GetGridGold(cell + new Vector3(-1, -1)));
+        Grid().TakeGoldFromGridPoint(under, Grid().GetGridGold(under));
 
         // A cell with under 10 left gives only what it holds, which is under the 10 a node sends
         Grid().TakeGoldFromGridPoint(fiveLeft, 5);
