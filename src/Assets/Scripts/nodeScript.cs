@@ -206,7 +206,7 @@ public class nodeScript : MonoBehaviour {
 
         if (m_visualiseSend)
         {
-            VisualiseDatShit();
+            VisualiseSend();
 
             MoveSendVisualisation();
         }
@@ -264,7 +264,7 @@ public class nodeScript : MonoBehaviour {
             m_fuel -= 1;
     }
 
-    void VisualiseDatShit()
+    void VisualiseSend()
     {
         LineRenderer line = this.GetComponent<LineRenderer>();
 
