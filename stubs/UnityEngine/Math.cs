@@ -43,20 +43,6 @@ namespace UnityEngine
         public static bool operator ==(Vector3 a, Vector3 b) { return Distance(a, b) < c_TOLERANCE; }
 
         public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
-
-        public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
-    }
-
-    public struct Vector2
-    {
-        public float x;
-        public float y;
-
-        public Vector2(float x, float y)
-        {
-            this.x = x;
-            this.y = y;
-        }
     }
 
     public struct Quaternion

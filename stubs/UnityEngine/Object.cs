@@ -78,8 +78,6 @@ namespace UnityEngine
 
         public Transform transform { get { return (Transform)m_components[0]; } }
 
-        public GameObject gameObject { get { return this; } }
-
         public T GetComponent<T>()
         {
             return m_components.OfType<T>().FirstOrDefault();

@@ -62,14 +62,12 @@ public class UIScript : MonoBehaviour
     {
         foreach (GameObject go in m_shardIcons)
         {
-            float cameraHeight, cameraWidth;
+            float cameraWidth, cameraHeight;
             Vector3 screenPosition;
 
-            Vector2 spriteSize = go.transform.localScale;
+            cameraWidth = go.transform.localScale.x / Screen.width / 2;
 
-            cameraHeight = spriteSize.x / Screen.width / 2;
-
-            cameraWidth = go.transform.localScale.y / Screen.height / 2;
+            cameraHeight = go.transform.localScale.y / Screen.height / 2;
 
             screenPosition = go.GetComponent<shardIconScript>().GetShardPosition();
 
@@ -77,9 +75,9 @@ public class UIScript : MonoBehaviour
 
             go.GetComponent<SpriteRenderer>().enabled = true;
 
-            screenPosition.x = Mathf.Clamp(screenPosition.x, cameraHeight + 0.1f, 1 - cameraHeight - 0.1f);
+            screenPosition.x = Mathf.Clamp(screenPosition.x, cameraWidth + 0.1f, 1 - cameraWidth - 0.1f);
 
-            screenPosition.y = Mathf.Clamp(screenPosition.y, cameraWidth + 0.1f, 1 - cameraWidth - 0.1f);
+            screenPosition.y = Mathf.Clamp(screenPosition.y, cameraHeight + 0.1f, 1 - cameraHeight - 0.1f);
 
             go.transform.position = Camera.main.ViewportToWorldPoint(screenPosition);
         }
@@ -93,7 +91,7 @@ public class UIScript : MonoBehaviour
             {
                 m_shardIcons.Remove(go);
 
-                Destroy(go.gameObject);
+                Destroy(go);
 
                 break;
             }
