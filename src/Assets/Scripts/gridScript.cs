@@ -164,8 +164,7 @@ public class gridScript : MonoBehaviour
     // Return how much gold is left
     public int GetGridGold(Vector3 worldPos)
     {
-        GridPoint g = GetGridPoint(worldPos);
-        return g.gold;
+        return GetGridPoint(worldPos).gold;
     }
 
     public void TakeGoldFromGridPoint(Vector3 worldPos, int amountTaken)
@@ -196,9 +195,7 @@ public class gridScript : MonoBehaviour
         if (index >= m_shards.Count)
             return null;
 
-        GameObject gameObject = (GameObject)m_shards[index];
-
-        return gameObject;
+        return (GameObject)m_shards[index];
     }
 
     public GameObject GetShardAtPosition(Vector3 pos)
@@ -214,9 +211,7 @@ public class gridScript : MonoBehaviour
 
     int RandomGen(int min, int max)
     {
-        int random = Random.Range(min, max);
-
-        return random;
+        return Random.Range(min, max);
     }
 
     public int GetBaseX()

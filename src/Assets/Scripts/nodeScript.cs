@@ -176,7 +176,7 @@ public class nodeScript : MonoBehaviour {
                 m_fuelDepleteTime = Time.time + m_fuelDepleteDelay;
             }
 
-            m_fuelMeter.transform.localScale = new Vector3(1, (float)m_fuel / (float)c_MAX_FUEL_COUNT, 1);
+            m_fuelMeter.transform.localScale = new Vector3(1, (float)m_fuel / c_MAX_FUEL_COUNT, 1);
         }
 
         // Send Fuel
@@ -440,15 +440,11 @@ public class nodeScript : MonoBehaviour {
 
     int RandomGen(int min, int max)
     {
-        int random = Random.Range(min, max);
-
-        return random;
+        return Random.Range(min, max);
     }
 
     float RandomGen(float min, float max)
     {
-        float random = Random.Range(min, max);
-
-        return random;
+        return Random.Range(min, max);
     }
 }

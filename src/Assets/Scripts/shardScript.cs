@@ -50,9 +50,7 @@ public class shardScript : MonoBehaviour
 
             m_player.GetComponent<playerScript>().StartShardCutsceen(this.transform.position);
 
-            UIScript ui = GameObject.Find("Player").GetComponent<UIScript>();
-
-            ui.RemoveShardIcon(this.transform.position);
+            GameObject.Find("Player").GetComponent<UIScript>().RemoveShardIcon(this.transform.position);
 
             m_isActive = true;
         }
