@@ -194,9 +194,9 @@ public class playerScript : MonoBehaviour {
 
                 for (int j = 0; j < m_nodes.Count; j++)
                 {
-                    GameObject ns = (GameObject)m_nodes[j];
+                    GameObject node = (GameObject)m_nodes[j];
 
-                    if (checkspawns[i] == ns.GetComponent<nodeScript>().GetGridPosition())
+                    if (checkspawns[i] == node.GetComponent<nodeScript>().GetGridPosition())
                     {
                         noSpawnZone = true;
                         break;
@@ -215,13 +215,13 @@ public class playerScript : MonoBehaviour {
                 if (noSpawnZone)
                     continue;
 
-                NodeSpawn ns2;
+                NodeSpawn nodeSpawn;
 
-                ns2.nodeParent = go;
+                nodeSpawn.nodeParent = go;
 
-                ns2.spawn = checkspawns[i];
+                nodeSpawn.spawn = checkspawns[i];
 
-                m_spawnLocations.Add(ns2);
+                m_spawnLocations.Add(nodeSpawn);
             }
 	    }
 
