@@ -1,5 +1,5 @@
-// One short test a job of ../shared/GAPS.md, in its order, then the rules the jobs rest on: each builds the
-// example's scene and plays it through the stand-in's frame loop. One class, so that none runs beside another.
+// One short test for each part of play, then the rules they rest on: each builds the example's scene
+// and plays it through the stand-in's frame loop. One class, so that none runs beside another.
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
